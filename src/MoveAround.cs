@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class MoveAround : MonoBehaviour
+{
+	[SerializeField] protected float speed;
+	[SerializeField] protected float radius;
+	[SerializeField] protected float rotationAngle;
+
+	float angle;
+
+	private void Start()
+	{
+		angle = rotationAngle;
+	}
+
+	void Update()
+    {
+		// The step angle grows with radius as well as speed.
+		float eotatedAngle = speed * Time.deltaTime / 2 * Mathf.PI * radius;
+		transform.Rotate(0, eotatedAngle, 0);
+
+		// The position moves by the change in a point on a circle of this radius, from angle to
+		// angle plus the step, in degrees.
+		Vector3 deltaPosition = new Vector3(radius * (Mathf.Sin((float)(0.017453292f * (angle + eotatedAngle))) - Mathf.Sin((float)(0.017453292f * angle))), 0, radius * (Mathf.Cos((float)(0.017453292f * (angle + eotatedAngle))) - Mathf.Cos((float)(0.017453292f * angle))));
+
+		angle += eotatedAngle;
+		transform.localPosition += deltaPosition;
+	}
+
+}
