@@ -437,6 +437,7 @@ public class MainBlock : MonoBehaviour
 						block.velocity = generator.GetFastFallSpeed();
 					}
 				}
+				Gameplay.Instance.TutorialTap();
 				tapped = true;
 			}
 			
@@ -458,6 +459,7 @@ public class MainBlock : MonoBehaviour
 						block.velocity = generator.GetFastFallSpeed();
 					}
 				}
+				Gameplay.Instance.TutorialTap();
 			}
 		}
 
@@ -481,6 +483,7 @@ public class MainBlock : MonoBehaviour
 					block.velocity = generator.GetFastFallSpeed();
 				}
 			}
+			Gameplay.Instance.TutorialTap();
 		}
 
 		// Queued swipes start one by one, only when no rotation is running, after the frame
@@ -493,6 +496,7 @@ public class MainBlock : MonoBehaviour
 				int index = swipeStack[0];
 				swipeStack.RemoveAt(0);				
 				swipeCoroutine = StartCoroutine(index < 0 ? MoveLeft() : MoveRight());
+				if (index < 0) Gameplay.Instance.TutorialSwipeLeft(); else Gameplay.Instance.TutorialSwipeRight();
 				swipeSound.Play();
 			}
 			waitForOneFrame++;

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// Marks a cube of a block.
+public class Cell : MonoBehaviour
+{
+}

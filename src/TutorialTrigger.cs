@@ -1,0 +1,22 @@
+using UnityEngine;
+
+// Shows the next control tutorial when a falling piece passes below this height.
+public class TutorialTrigger : MonoBehaviour
+{
+	void Update()
+	{
+		foreach (Block block in FindObjectsOfType<Block>())
+		{
+			if (block.transform.parent != null || block.isKinematic)
+				continue;
+			foreach (Cell c in block.GetComponentsInChildren<Cell>())
+			{
+				if (c.transform.position.y < transform.position.y)
+				{
+					Gameplay.Instance.TutorialTrigger();
+					return;
+				}
+			}
+		}
+	}
+}
