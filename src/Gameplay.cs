@@ -350,11 +350,14 @@ public class Gameplay : BaseSceneManager<Gameplay> {
             buySkin.SetActive(false);
         }
 
-        // This only turns green. Nothing in Update sets the flag back to false after coins are
-        // spent.
+        // Turns green once coins reach the price, and red again once they are spent below it.
         if (!enoughForSkin && SaveManager.GetInstance().GetCoins() >= skinPrice) {
             greenRedPlanet.Play("Base Layer.PlanetGreen", 0, 0f);
             enoughForSkin = true;
+        }
+        else if (enoughForSkin && SaveManager.GetInstance().GetCoins() < skinPrice) {
+            greenRedPlanet.Play("Base Layer.PlanetRed", 0, 0f);
+            enoughForSkin = false;
         }
 
         if (enoughForSkin) {

@@ -465,7 +465,7 @@ namespace UnityEngine
             for (var t = from.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || !Serializable(f.FieldType)) continue;
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || !Serializable(f.FieldType)) continue;
                     f.SetValue(to, MapValue(f.GetValue(from), map));
                 }
         }
@@ -509,7 +509,12 @@ namespace UnityEngine
                 c.gameObject.components.Remove(c);
                 return;
             }
-            var go = obj as GameObject ?? ((Component)obj).gameObject;
+            var go = obj as GameObject ?? (obj as Component)?.gameObject;
+            if (go == null)
+            {
+                obj.destroyed = true;
+                return;
+            }
             var all = new List<GameObject>();
             Walk(go, x => true, all.Add);
             foreach (var x in all)
@@ -662,8 +667,12 @@ namespace UnityEngine
             }
             Engine.coroutines.RemoveAll(c => c.done);
 
-            foreach (var o in Engine.destroyQueue.ToList()) Engine.DestroyNow(o);
-            Engine.destroyQueue.Clear();
+            while (Engine.destroyQueue.Count > 0)
+            {
+                var o = Engine.destroyQueue[0];
+                Engine.destroyQueue.RemoveAt(0);
+                Engine.DestroyNow(o);
+            }
             if (pendingScene >= 0)
             {
                 int index = pendingScene;
