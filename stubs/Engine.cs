@@ -235,7 +235,7 @@ namespace UnityEngine
         public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
     }
 
-    public enum KeyCode { None, Escape, LeftArrow, RightArrow, UpArrow, DownArrow, Space, Return, C }
+    public enum KeyCode { None, Escape, LeftArrow, RightArrow, DownArrow, C }
 
     public static class Time
     {
