@@ -16,17 +16,22 @@ public static class Scenes
         Host.RegisterPrefab("Boom", BoomPrefab());
     }
 
-    // Sets a serialized field (public or private, of the class or its bases) by name.
+    // A field (public or private, instance or static) of the type or its bases, by name.
+    public static FieldInfo Field(Type type, string name)
+    {
+        for (var t = type; t != null; t = t.BaseType)
+        {
+            var field = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (field != null) return field;
+        }
+        throw new MissingFieldException(type.Name, name);
+    }
+
+    // Sets serialized fields by name, as the scene file would.
     public static T Wire<T>(T component, params object[] namesAndValues) where T : Component
     {
         for (int i = 0; i < namesAndValues.Length; i += 2)
-        {
-            FieldInfo field = null;
-            for (var t = component.GetType(); field == null && t != null; t = t.BaseType)
-                field = t.GetField((string)namesAndValues[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field == null) throw new MissingFieldException(component.GetType().Name, (string)namesAndValues[i]);
-            field.SetValue(component, namesAndValues[i + 1]);
-        }
+            Field(component.GetType(), (string)namesAndValues[i]).SetValue(component, namesAndValues[i + 1]);
         return component;
     }
 

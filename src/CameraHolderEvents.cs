@@ -14,12 +14,6 @@ public class CameraHolderEvents : MonoBehaviour {
     private bool changingSetting = false;
     private Coroutine current;
 
-    void Awake() {
-        if (animator == null) {
-            animator = GetComponent<Animator>();
-        }
-    }
-
     public void ZeroToStart(bool skipIntro) {
         Transition(skipIntro ? "Start" : "ZeroToStart", Run(skipIntro ? 0f : introTime, null));
     }

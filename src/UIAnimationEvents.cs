@@ -42,12 +42,6 @@ public class UIAnimationEvents : MonoBehaviour {
     private Coroutine current;
     private int rewardsShowing = 0;
 
-    void Awake() {
-        if (animator == null) {
-            animator = GetComponent<Animator>();
-        }
-    }
-
     public void ZeroToStart(bool skipIntro) {
         if (skipIntro) {
             Transition("Start", Run(0f, null, title, () => Gameplay.Instance.StartAmbient()));

@@ -40,7 +40,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Engine.Clone(original, parent, position, rotation, true);
 
         public static void Destroy(Object obj) { if (obj) Engine.destroyQueue.Add(obj); }
-        public static void Destroy(Object obj, float t) { Host.Schedule(t, () => Destroy(obj)); }
         public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
@@ -130,7 +129,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag = "Untagged";
         internal virtual void EngineUpdate(float deltaTime) { }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
@@ -171,7 +169,6 @@ namespace UnityEngine
         }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in Engine.coroutines.Where(c => c.routine == routine)) c.done = true; }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() { foreach (var c in Engine.coroutines.Where(c => c.owner == this)) c.done = true; }
     }
 
     public class YieldInstruction { }

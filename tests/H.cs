@@ -10,7 +10,6 @@ using Xunit;
 static class H
 {
     public static string Dir;
-    const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
     public static void Start(int w = 1080, int h = 1920, bool tut = false, string dir = null)
     {
         Host.Echo = false; AppStore.Store.ClearOwnedForTest(); UnityEngine.Random.InitState(1);
@@ -31,7 +30,7 @@ static class H
     public static Gameplay G => Gameplay.Instance;
     public static SaveManager Sm => SaveManager.GetInstance();
     public static TetrisGenerator Gen => UnityEngine.Object.FindObjectOfType<TetrisGenerator>();
-    static FieldInfo F(Type t, string n) { for (; t != null; t = t.BaseType) { var f = t.GetField(n, All | BindingFlags.DeclaredOnly); if (f != null) return f; } throw new Exception(n); }
+    static FieldInfo F(Type t, string n) => Scenes.Field(t, n);
     public static object Get(object o, string n) => F(o as Type ?? o.GetType(), n).GetValue(o is Type ? null : o);
     public static void Set(object o, string n, object v) => F(o as Type ?? o.GetType(), n).SetValue(o is Type ? null : o, v);
     public static int Score => (int)Get(G, "score");
