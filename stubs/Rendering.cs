@@ -256,8 +256,6 @@ namespace UnityEngine
         private Vector3 m_Velocity;
 
         public Vector3 velocity { get => m_Velocity; set => m_Velocity = value; }
-        public float mass { get => m_Mass; set => m_Mass = value; }
-        public bool useGravity { get => m_UseGravity; set => m_UseGravity = value; }
         public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
 
         // ForceMode.Force over one fixed step of 0.02 s.

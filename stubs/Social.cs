@@ -78,6 +78,7 @@ namespace GooglePlayGames
 
         public void ShowLeaderboardUI()
         {
+            if (boards.Count == 0) Host.Print("leaderboard: no scores yet");
             foreach (var board in boards) Host.Print("leaderboard " + board + ": " + best[board]);
         }
 

@@ -72,7 +72,7 @@ public class MoreTests
     public void LeaderboardAndRate()
     {
         Title(); Assert.Contains("log: Authentication finished: True", P);
-        Run("click Leaderboard"); Assert.DoesNotContain(P, l => l.StartsWith("leaderboard"));
+        Run("click Leaderboard"); Assert.Equal(new[] { "leaderboard: no scores yet" }, P.Where(l => l.StartsWith("leaderboard")));
         Run("click Settings", "wait 0.6", "click Rate");
         Assert.Contains(P, l => l.StartsWith("open url: https://play.google.com/store/apps/details?id="));
         Run("click CloseSettings", "wait 0.6", "click Play", "wait 0.6"); G.ScoreEarned(7); Over();
