@@ -250,24 +250,22 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        [SerializeField] private float m_Mass = 1f;
-        [SerializeField] private bool m_UseGravity = true;
         [SerializeField] private bool m_IsKinematic;
         private Vector3 m_Velocity;
 
         public Vector3 velocity { get => m_Velocity; set => m_Velocity = value; }
         public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
 
-        // ForceMode.Force over one fixed step of 0.02 s.
+        // ForceMode.Force on a body of mass 1, over one fixed step of 0.02 s.
         public void AddForce(Vector3 force)
         {
-            if (!m_IsKinematic) m_Velocity += force * 0.02f / m_Mass;
+            if (!m_IsKinematic) m_Velocity += force * 0.02f;
         }
 
         internal override void EngineUpdate(float deltaTime)
         {
             if (m_IsKinematic) return;
-            if (m_UseGravity) m_Velocity.y += -9.81f * deltaTime;
+            m_Velocity.y += -9.81f * deltaTime;
             transform.position += m_Velocity * deltaTime;
         }
     }
