@@ -125,10 +125,16 @@ namespace UnityEngine
         }
     }
 
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
+
     public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
-        public Transform transform => gameObject.transform;
+        // As in Unity, a destroyed component's transform can't be read.
+        public Transform transform => destroyed ? throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed") : gameObject.transform;
         internal virtual void EngineUpdate(float deltaTime) { }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
