@@ -158,7 +158,7 @@ public class MainBlock : MonoBehaviour
 				Block block = c.GetComponentInParent<Block>();
 				if (block && block.isKinematic)
 				{
-					for (int i = 0; i < 20; i++)
+					for (int i = 0; i < 20 && c; i++)
 					{
 						// Layer i sits at height i*3.1+1.8; a cell within 0.3 of that is in layer
 						// i, e.g. y 8.0 matches i=2.
@@ -166,7 +166,7 @@ public class MainBlock : MonoBehaviour
 						Vector3 pos = c.transform.position;
 						
 						// Cells below zero are destroyed at once; DestroyImmediate is used so the
-						// next RefreshCells no longer sees them.
+						// next RefreshCells no longer sees them, and the scan of a destroyed cell stops.
 						if (pos.y < 0)
                         {
 							c.transform.parent = null;
@@ -195,6 +195,7 @@ public class MainBlock : MonoBehaviour
 									contains = true;
 									block.RefreshCells();
 									Debug.Log("!!!!! HUJ !!!!!!");
+									break;
 								}
 							}
 
@@ -213,6 +214,8 @@ public class MainBlock : MonoBehaviour
 					}
 				}
 			}
+			// Drops the cells destroyed above, so nothing reads them this frame.
+			RefreshCells();
 		}
 	}
 

@@ -103,7 +103,7 @@ public class PlayTests
         AssertNoErrors();
     }
 
-    [Fact] // 6: a full layer clears: +9, sound, particles, split block, blocks above fall
+    [Fact] // 6: a full layer clears: +9, sound, particles, split block, blocks above fall; the scan drops a cell below ground or in a taken slot
     public void LayerClears()
     {
         StartAtTitle();
@@ -120,6 +120,12 @@ public class PlayTests
         Run("wait 1");
         Assert.Equal("tower: L0 ###|#.#|### L1 #..|...|..#", Tower);
         Assert.Equal(9, Score);
+        AssertNoErrors();
+        StartAtTitle();
+        AddBlock((0, 0, 0), (0, -1, 0));
+        AddBlock((0, 0, 0));
+        Run("click Play", "wait 0.6");
+        Assert.Equal("tower: L0 ...|.#.|...", Tower);
         AssertNoErrors();
     }
 
