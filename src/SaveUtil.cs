@@ -33,10 +33,9 @@ public class SaveUtil : BaseSceneManager<SaveUtil> {
 	/// </summary>
 	public void LoadGame () {
 
-		DestroyImmediate (MainPlato);
-
 		GameObject fake = Fakeplato [0];
 		Fakeplato.RemoveAt (0);
+		DestroyImmediate (MainPlato);
 		fake.SetActive (true);
 
 		var mainBlock = fake.GetComponent<MainBlock> ();

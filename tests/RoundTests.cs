@@ -54,7 +54,7 @@ public class RoundTests
         AssertNoErrors();
     }
 
-    [Fact] // 9: revive restores the tower as it stood some pieces earlier and play goes on
+    [Fact] // 9: revive restores the tower as it stood some pieces earlier and play goes on; with no snapshot the board stays
     public void Revive()
     {
         StartRound();
@@ -75,6 +75,11 @@ public class RoundTests
         Drop();
         Assert.True(Score > scoreBefore);
         AssertNoErrors();
+        EndRound();
+        Object.FindObjectOfType<SaveUtil>().Fakeplato.Clear();
+        string towerAtGameOver = Tower;
+        Record.Exception(() => Game.Revive());
+        Assert.Equal(towerAtGameOver, Tower);
     }
 
     [Fact] // 10: pause, continue, home, and the Back key in each screen; Back twice on the title quits
