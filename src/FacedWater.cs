@@ -54,7 +54,7 @@ public class FacedWater : MonoBehaviour
 			float X = 0f, Y = 0f;
 			if (!isStripped)
 			{
-				for (index = 0; index < this.sourceIndices.Length - 2; index++)
+				for (index = 0; index < this.sourceIndices.Length; index++)
 				{
 					this.newIndices[index] = index;
 
@@ -114,7 +114,7 @@ public class FacedWater : MonoBehaviour
 			time += Time.deltaTime;
 			if (!isStripped)
 			{
-				for (index = 0; index < sourceIndices.Length - 2; index++)
+				for (index = 0; index < sourceIndices.Length; index++)
 				{
 					newIndices[index] = index;
 					if (index < sourceVerts.Length)

@@ -215,7 +215,7 @@ public class MoreTests
         Assert.Equal((List<Material>)GetField(randomColors, "cubeMaterials"), Generator.materials);
     }
 
-    [Fact] // 24: scenery moves, cubes spawn and get cleaned, no errors
+    [Fact] // 24: scenery moves (the water keeps every triangle), cubes spawn and get cleaned, no errors
     public void Scenery()
     {
         StartRound();
@@ -230,7 +230,10 @@ public class MoreTests
         Assert.Equal(16, ocean.Count);
         Assert.NotEqual(oceanStart, ocean[5].transform.position);
         Assert.NotEqual(cloudStart, cloud.transform.position);
-        Assert.Contains(Object.FindObjectOfType<FacedWater>().GetComponent<MeshFilter>().mesh.vertices, vertex => Mathf.Abs(vertex.y) > 0.01f);
+        var waterMesh = Object.FindObjectOfType<FacedWater>().GetComponent<MeshFilter>().mesh;
+        Assert.Contains(waterMesh.vertices, vertex => Mathf.Abs(vertex.y) > 0.01f);
+        Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, waterMesh.triangles);
+        Assert.True(Mathf.Abs(waterMesh.vertices[5].y) > 0.01f);
         Assert.InRange(cubes.childCount, 1, 5);
         var item = Object.FindObjectOfType<InstantiateAdditionalItem>();
         Assert.NotNull(Host.Roots().FirstOrDefault(root => root.name == "Moon(Clone)"));
