@@ -32,9 +32,8 @@ public class LocalizationManager : BaseGameManager<LocalizationManager>
     public void LoadLocalization()
     {
         UnityEngine.TextAsset textAsset = UnityEngine.Resources.Load<UnityEngine.TextAsset>("Localization");
-        // Lines split on "\n" only, so a trailing "\r" stays on the last field; the regex stops
-        // fields at "\r".
-        string[] lines = textAsset.text.Split(new string[] {"\n"}, StringSplitOptions.None);
+        // Lines split on "\r\n" or "\n", and empty lines are skipped; the regex stops fields at "\r".
+        string[] lines = textAsset.text.Split(new string[] {"\r\n", "\n"}, StringSplitOptions.RemoveEmptyEntries);
         localization = new Dictionary<string, string>();
         int language;
            

@@ -82,22 +82,27 @@ public class MoreTests
         Assert.Equal("not_muted", ((Button)GetField(Game, "muteButton")).image.sprite.name);
     }
 
-    [Fact] // 16: texts in the system language's column
+    [Fact] // 16: texts in the system language's column, also from a table that ends in blank lines
     public void Localized()
     {
         var language = Environment.GetEnvironmentVariable("LANG");
+        var table = Path.Combine(AppContext.BaseDirectory, "Resources", "Localization.csv");
+        var text = File.ReadAllText(table);
         try
         {
             Environment.SetEnvironmentVariable("LANG", "ru_RU.UTF-8");
+            File.WriteAllText(table, text + "\r\n\r\n");
             StartRound();
             Game.ScoreEarned(5);
             EndRound();
             Assert.Contains("Best=\"Новый рекорд!\"", ScreenText);
             Assert.Contains("TapToRestart=\"Нажмите, чтобы начать заново\"", ScreenText);
+            AssertNoErrors();
         }
         finally
         {
             Environment.SetEnvironmentVariable("LANG", language);
+            File.WriteAllText(table, text);
         }
     }
 
