@@ -621,12 +621,12 @@ public class Gameplay : BaseSceneManager<Gameplay> {
     }
 
     public void UnlockRandomSetting() {
-        // A random planet is unlocked only if the spend succeeds. The unlock UI plays either way.
+        // A random planet is unlocked, and the unlock UI plays, only if the spend succeeds.
         if (SaveManager.GetInstance().CoinsSpent(skinPrice)) {
             settingNumber = SaveManager.GetInstance().UnlockRandomSetting();
             SaveManager.GetInstance().SetSetting(settingNumber);
+            ui.SettingUnlocked();
         }
-        ui.SettingUnlocked();
         clickSound.Play();
     }
 

@@ -383,6 +383,7 @@ public class MainBlock : MonoBehaviour
 		{
             downTouchPos = Input.mousePosition;
             downTouchTime = Time.time;
+            lastTouchPos = Input.mousePosition;
             swiped = false;
             tapped = false;
 		}

@@ -25,6 +25,7 @@ public class SwipeSetting : MonoBehaviour {
 		if (Input.GetMouseButtonDown (0)) {
 			downTouchPos = Input.mousePosition;
 			downTouchTime = Time.time;
+			lastTouchPos = Input.mousePosition;
 			swiped = false;
 			tapped = false;
 		}
