@@ -76,7 +76,7 @@ public class RoundTests
         Assert.True(Score > scoreBefore);
         AssertNoErrors();
         EndRound();
-        Object.FindObjectOfType<SaveUtil>().Fakeplato.Clear();
+        SaveUtil.Instance.Fakeplato.Clear();
         string towerAtGameOver = Tower;
         Record.Exception(() => Game.Revive());
         Assert.Equal(towerAtGameOver, Tower);
