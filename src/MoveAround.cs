@@ -16,14 +16,14 @@ public class MoveAround : MonoBehaviour
 	void Update()
     {
 		// The step angle grows with radius as well as speed.
-		float eotatedAngle = speed * Time.deltaTime / 2 * Mathf.PI * radius;
-		transform.Rotate(0, eotatedAngle, 0);
+		float rotatedAngle = speed * Time.deltaTime / 2 * Mathf.PI * radius;
+		transform.Rotate(0, rotatedAngle, 0);
 
 		// The position moves by the change in a point on a circle of this radius, from angle to
 		// angle plus the step, in degrees.
-		Vector3 deltaPosition = new Vector3(radius * (Mathf.Sin((float)(0.017453292f * (angle + eotatedAngle))) - Mathf.Sin((float)(0.017453292f * angle))), 0, radius * (Mathf.Cos((float)(0.017453292f * (angle + eotatedAngle))) - Mathf.Cos((float)(0.017453292f * angle))));
+		Vector3 deltaPosition = new Vector3(radius * (Mathf.Sin(Mathf.Deg2Rad * (angle + rotatedAngle)) - Mathf.Sin(Mathf.Deg2Rad * angle)), 0, radius * (Mathf.Cos(Mathf.Deg2Rad * (angle + rotatedAngle)) - Mathf.Cos(Mathf.Deg2Rad * angle)));
 
-		angle += eotatedAngle;
+		angle += rotatedAngle;
 		transform.localPosition += deltaPosition;
 	}
 
