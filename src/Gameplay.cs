@@ -244,7 +244,7 @@ public class Gameplay : BaseSceneManager<Gameplay> {
     void Update() {
         // Difficulty ramps linearly with score. It is 0 up to a score of 50 and reaches 1 at 2000.
         // For example, a score of 1025 gives (1025 - 50) / 1950 = 0.5.
-        generator.difficulty = Mathf.Clamp01((((float)score) - 50f) / 1950f);
+        generator.difficulty = Mathf.Clamp01((score - 50f) / 1950f);
 
         if (IsPaused() || tutorialBorder.activeInHierarchy) {
             scoreInGameText.gameObject.SetActive(false);
@@ -286,7 +286,7 @@ public class Gameplay : BaseSceneManager<Gameplay> {
                 tapToSelect.SetActive(!cameraHolderEvents.IsChangingSetting() && !swipeTutorial.gameObject.activeInHierarchy);
                 unlockPremiumSkin.SetActive(false);
             }
-            else if (settingNumber == 1) {
+            else if (settingNumber == SaveManager.facebookSkin) {
                 unlockSettingFB.SetActive(!cameraHolderEvents.IsChangingSetting());
                 lockedSign.SetActive(false);
                 tapToSelect.SetActive(false);
@@ -573,10 +573,10 @@ public class Gameplay : BaseSceneManager<Gameplay> {
     /// </summary>
     public void SwipeSettingFinished(bool left) {
         if (swipeSettingStack.Count > 0) {
-            int x = swipeSettingStack[0];
+            int swipeDirection = swipeSettingStack[0];
             swipeSettingStack.RemoveAt(0);
-            settingNumber += x;
-            if (x == 1) {
+            settingNumber += swipeDirection;
+            if (swipeDirection == 1) {
                 cameraHolderEvents.SettingSwipeLeft();
                 swipeSound.Play();
             }
@@ -732,15 +732,15 @@ public class Gameplay : BaseSceneManager<Gameplay> {
             SetPaused(true);
             // The flag is cleared at once, so the border tutorial runs only once per scene even if
             // the border is shown again.
-            StartCoroutine(ShowBorderText5Sec());
+            StartCoroutine(ShowBorderText6Sec());
         }
     }
 
     /// <summary>
-    /// Despite the name, the game stays paused for 3 seconds, then the text stays up for 3 more
-    /// seconds while play resumes. The tutorial is saved as shown only at the end.
+    /// The game stays paused for 3 seconds, then the text stays up for 3 more seconds while play
+    /// resumes. The tutorial is saved as shown only at the end.
     /// </summary>
-    IEnumerator ShowBorderText5Sec() {
+    IEnumerator ShowBorderText6Sec() {
         yield return new WaitForSeconds(3f);
         SetPaused(false);
         yield return new WaitForSeconds(3f);
@@ -827,9 +827,9 @@ public class Gameplay : BaseSceneManager<Gameplay> {
     /// </summary>
     public bool IsAppInstalledAndroid(string bundleID) {
 
-        AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject ca = up.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject packageManager = ca.Call<AndroidJavaObject>("getPackageManager");
+        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaObject packageManager = currentActivity.Call<AndroidJavaObject>("getPackageManager");
 
         AndroidJavaObject launchIntent = null;
         try {
@@ -845,9 +845,9 @@ public class Gameplay : BaseSceneManager<Gameplay> {
 
     void MinimizeApp() {
         if (!Application.isEditor) {
-            AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject ca = up.GetStatic<AndroidJavaObject>("currentActivity");
-            ca.Call<bool>("moveTaskToBack", true);
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            currentActivity.Call<bool>("moveTaskToBack", true);
         }
     }
 }
