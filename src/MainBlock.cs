@@ -229,8 +229,7 @@ public class MainBlock : MonoBehaviour
 			if (CellsToRemove[i].Count >= 9)
 			{
 				ps.Play();
-				Gameplay gameplay = (Gameplay)BaseSceneManager<Gameplay>.Instance;
-				gameplay.ScoreEarned(9);
+				BaseSceneManager<Gameplay>.Instance.ScoreEarned(9);
 
 				if (generator.GetCurrentComboLevel() == 0)
                 {
@@ -286,7 +285,7 @@ public class MainBlock : MonoBehaviour
 					}
 					// If removing this cell leaves cells both above and below it, the upper cells
 					// go to a new falling block so they don't stay joined across the gap.
-					if(cellsUpper.Count > 0 && cellsLower.Count > 0 && cellsUpper.Count > 0)
+					if(cellsUpper.Count > 0 && cellsLower.Count > 0)
 					{
 						var newBlock = Instantiate(this.block, block.transform.position, block.transform.rotation);
 						newBlock.GetComponent<Block>().ScoreEarned = true;
@@ -497,10 +496,10 @@ public class MainBlock : MonoBehaviour
 			if (waitForOneFrame == 2)
 			{         
 				waitForOneFrame = 0;
-				int index = swipeStack[0];
+				int direction = swipeStack[0];
 				swipeStack.RemoveAt(0);				
-				swipeCoroutine = StartCoroutine(index < 0 ? MoveLeft() : MoveRight());
-				if (index < 0) Gameplay.Instance.TutorialSwipeLeft(); else Gameplay.Instance.TutorialSwipeRight();
+				swipeCoroutine = StartCoroutine(direction < 0 ? MoveLeft() : MoveRight());
+				if (direction < 0) Gameplay.Instance.TutorialSwipeLeft(); else Gameplay.Instance.TutorialSwipeRight();
 				swipeSound.Play();
 			}
 			waitForOneFrame++;
@@ -516,16 +515,16 @@ public class MainBlock : MonoBehaviour
 		// it was.
 		Quaternion baseRot = transform.rotation;
 		transform.Rotate(new Vector3(0f, -90f, 0f));
-		Quaternion euler = transform.rotation;
+		Quaternion targetRot = transform.rotation;
 		transform.Rotate(new Vector3(0f, 90f, 0f));
 
 		while (angle < 90) {
 			angle += Time.deltaTime * GetRotationSpeed();
-			transform.rotation = Quaternion.Lerp (baseRot, euler, Mathf.Clamp01(angle / 90.0f));
+			transform.rotation = Quaternion.Lerp (baseRot, targetRot, Mathf.Clamp01(angle / 90.0f));
 			yield return 0;
 		}
 		// Snapping to the target removes leftover error before the next queued turn.
-		transform.rotation = euler;
+		transform.rotation = targetRot;
 		swipeCoroutine = null;
 		yield break;
 	}
@@ -536,17 +535,17 @@ public class MainBlock : MonoBehaviour
 
 		Quaternion baseRot = transform.rotation;
 		transform.Rotate(new Vector3(0f, 90f, 0f));
-		Quaternion euler = transform.rotation;
+		Quaternion targetRot = transform.rotation;
 		transform.Rotate(new Vector3(0f, -90f, 0f));
 
 		while (angle < 90)
         {
             angle += Time.deltaTime * GetRotationSpeed();
-            transform.rotation = Quaternion.Lerp (baseRot, euler, Mathf.Clamp01(angle / 90.0f));
+            transform.rotation = Quaternion.Lerp (baseRot, targetRot, Mathf.Clamp01(angle / 90.0f));
             yield return 0;
         }
 
-        transform.rotation = euler;
+        transform.rotation = targetRot;
         swipeCoroutine = null;
         yield break;
     }
@@ -564,8 +563,6 @@ public class MainBlock : MonoBehaviour
 
 	Vector3 GetRelativePosition(Vector3 position)
 	{
-		Vector3 p2 = new Vector3(Vector3.Dot(position, transform.right), Vector3.Dot(position, transform.up), Vector3.Dot(position, transform.forward));
-
-		return p2;
+		return new Vector3(Vector3.Dot(position, transform.right), Vector3.Dot(position, transform.up), Vector3.Dot(position, transform.forward));
 	}
 }
