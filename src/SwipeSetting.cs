@@ -31,11 +31,11 @@ public class SwipeSetting : MonoBehaviour {
 		}
 
 		if(Input.GetMouseButton(0) && !swiped && !tapped){
-			// Distance moved since the previous frame. v below is that distance in pixels per
+			// Distance moved since the previous frame. speed below is that distance in pixels per
 			// second.
-			float speed = (new Vector3 (Input.mousePosition.x, Input.mousePosition.y, 0) - new Vector3 (lastTouchPos.x, lastTouchPos.y, 0)).magnitude;
-			float timepassed = Time.time - lastTouchTime;
-			float v = speed / timepassed;
+			float delta = (new Vector3 (Input.mousePosition.x, Input.mousePosition.y, 0) - new Vector3 (lastTouchPos.x, lastTouchPos.y, 0)).magnitude;
+			float timeDelta = Time.time - lastTouchTime;
+			float speed = delta / timeDelta;
 
 			float dir = Mathf.Sign(Input.mousePosition.x-lastTouchPos.x);
 
@@ -54,7 +54,7 @@ public class SwipeSetting : MonoBehaviour {
 			lastTouchTime = Time.time;
 
 			// Positive dir calls SwipeSetting(false), negative calls SwipeSetting(true).
-			if (v > swipeSpeed) {
+			if (speed > swipeSpeed) {
 				if (dir > 0) {
 					Gameplay.Instance.SwipeSetting (false);
 					swiped = true;
