@@ -132,13 +132,13 @@ public class SaveManager : BaseGameManager <SaveManager> {
 	/// premium settings are all skipped.
 	/// </summary>
 	public bool AreAllSettingsUnlocked(){
-		List<int> premiumAndPaidSettings = new List<int > ();
+		List<int> unlockableSettings = new List<int > ();
 		for (int i = 0; i < Gameplay.Instance.GetSettingsNumber(); i++) {
 			if (!IsSettingUnlocked(i) && i!= facebookSkin && !IsSettingPremium(i)) {
-				premiumAndPaidSettings.Add (i);
+				unlockableSettings.Add (i);
 			}
 		}
-		if (premiumAndPaidSettings.Count == 0) {
+		if (unlockableSettings.Count == 0) {
 			return true;
 		} else
 			return false;
@@ -179,20 +179,20 @@ public class SaveManager : BaseGameManager <SaveManager> {
 	/// returns 0 and indexing the empty list throws.
 	/// </summary>
 	public int UnlockRandomSetting(){
-		List<int> premiumAndPaidSettings = new List<int> ();
+		List<int> unlockableSettings = new List<int> ();
 		
 		for (int i = 0; i < Gameplay.Instance.GetSettingsNumber(); i++) {
 			if (!IsSettingUnlocked(i) && i!= facebookSkin && !IsSettingPremium(i)) {
-				premiumAndPaidSettings.Add (i);
+				unlockableSettings.Add (i);
 			}
 		}
 
 		int randomSetting;
 		// Setting 17 is always handed out first while it is still locked.
-		if (premiumAndPaidSettings.Contains (17)) {
+		if (unlockableSettings.Contains (17)) {
 			randomSetting = 17;
 		} else {
-			randomSetting = premiumAndPaidSettings [Random.Range (0, premiumAndPaidSettings.Count)];
+			randomSetting = unlockableSettings [Random.Range (0, unlockableSettings.Count)];
 		}
 		settingsUnlocked.Add (randomSetting);
 
