@@ -54,14 +54,14 @@ public class FloorVizualization : MonoBehaviour {
                         minDistance = Mathf.Min(tilePos.y - cellPos.y, minDistance);
                 }
 
-                float max2transparency = 0.75f;
+                float maxTransparency = 0.75f;
                 // The height gap is counted in steps of 3.1. For example, 3.1 rounds to 1 and
                 // gives alpha 1 (shown at 0.75), while 6.2 gives 0.67 (shown at 0.5). From 4 steps
                 // alpha becomes 0.
-                float alpha = Mathf.Clamp01(1f - (Mathf.Round(minDistance / 3.1f) - 1f) / (max2transparency * 4));
+                float alpha = Mathf.Clamp01(1f - (Mathf.Round(minDistance / 3.1f) - 1f) / (maxTransparency * 4));
                 alpha = Mathf.Clamp01(alpha * tutorialAnimationCounter);
 
-                tile.GetComponent<MeshRenderer>().material.SetFloat("_Transparency", alpha * max2transparency);
+                tile.GetComponent<MeshRenderer>().material.SetFloat("_Transparency", alpha * maxTransparency);
                 if(alpha > 0)
                 {
                     BaseSceneManager<Gameplay>.Instance.BorderShown();

@@ -68,9 +68,9 @@ public class LocalizationManager : BaseGameManager<LocalizationManager>
             language = 3;
         }
         
-        foreach (string i in lines)
+        foreach (string line in lines)
         {
-            var splittedLine = SplitCsvLine(i);
+            var splittedLine = SplitCsvLine(line);
 
             // Column 0 is the key and language columns start at 1, so language 0 reads column 1. A
             // duplicate key throws from Add, and a short line throws from the index.

@@ -1,7 +1,7 @@
 public class PressBack : UnityEngine.MonoBehaviour {
     private void OnEnable() {
         // Each showing starts a fresh two-second timer.
-        base.StartCoroutine(CloseIn2Sec());
+        StartCoroutine(CloseIn2Sec());
     }
     private void Update() {
         if (UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.Escape)) {
