@@ -31,23 +31,23 @@ public class Block : MonoBehaviour
 		// positions). A cell up to half a unit above counts too, and for the falling piece (no
 		// parent) any cell: one that slid into the stack while the tower turned is lifted onto it.
 		float room = float.MaxValue;
-		foreach (Cell c in cells)
+		foreach (Cell cell in cells)
 		{
-			Vector3 p = c.transform.position;
+			Vector3 position = cell.transform.position;
 			float floor = layer0;
 			foreach (Cell other in mainBlock.Cells)
 			{
 				if (!other)
 					continue;
-				Vector3 o = other.transform.position;
-				if (Mathf.Abs(o.x - p.x) < 0.2f && Mathf.Abs(o.z - p.z) < 0.2f && (o.y < p.y + unit / 2f || transform.parent == null))
+				Vector3 otherPosition = other.transform.position;
+				if (Mathf.Abs(otherPosition.x - position.x) < 0.2f && Mathf.Abs(otherPosition.z - position.z) < 0.2f && (otherPosition.y < position.y + unit / 2f || transform.parent == null))
 				{
-					Block b = other.GetComponentInParent<Block>();
-					if (b && b != this && b.isKinematic)
-						floor = Mathf.Max(floor, o.y + unit);
+					Block otherBlock = other.GetComponentInParent<Block>();
+					if (otherBlock && otherBlock != this && otherBlock.isKinematic)
+						floor = Mathf.Max(floor, otherPosition.y + unit);
 				}
 			}
-			room = Mathf.Min(room, p.y - floor);
+			room = Mathf.Min(room, position.y - floor);
 		}
 
 		float step = velocity * Time.deltaTime;
@@ -66,8 +66,8 @@ public class Block : MonoBehaviour
 		transform.SetParent(tower);
 		// Square up with the tower: a quarter turn, and the first cell on the grid in its axes.
 		transform.localRotation = Quaternion.Euler(0f, Mathf.Round(transform.localRotation.eulerAngles.y / 90f) * 90f, 0f);
-		Vector3 d = cells[0].transform.position - tower.position;
-		Vector3 local = new Vector3(Vector3.Dot(d, tower.right), Vector3.Dot(d, tower.up), Vector3.Dot(d, tower.forward));
+		Vector3 offset = cells[0].transform.position - tower.position;
+		Vector3 local = new Vector3(Vector3.Dot(offset, tower.right), Vector3.Dot(offset, tower.up), Vector3.Dot(offset, tower.forward));
 		Vector3 grid = new Vector3(Mathf.Round(local.x / unit) * unit, Mathf.Round((local.y - layer0) / unit) * unit + layer0, Mathf.Round(local.z / unit) * unit);
 		transform.localPosition += grid - local;
 

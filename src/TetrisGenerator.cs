@@ -52,13 +52,13 @@ public class TetrisGenerator : MonoBehaviour
 			int x = shape[i], z = shape[i + 1];
 			for (int t = 0; t < turns; t++)
 			{
-				int x0 = x;
+				int previousX = x;
 				x = z;
-				z = -x0;
+				z = -previousX;
 			}
-			GameObject c = Instantiate(cell, piece.transform);
-			c.transform.localPosition = new Vector3(x * 3.1f, 0f, z * 3.1f);
-			c.GetComponent<Renderer>().material = material;
+			GameObject cellObject = Instantiate(cell, piece.transform);
+			cellObject.transform.localPosition = new Vector3(x * 3.1f, 0f, z * 3.1f);
+			cellObject.GetComponent<Renderer>().material = material;
 		}
 
 		block.velocity = GetFallSpeed();

@@ -9,9 +9,9 @@ public class TutorialTrigger : MonoBehaviour
 		{
 			if (block.transform.parent != null || block.isKinematic)
 				continue;
-			foreach (Cell c in block.GetComponentsInChildren<Cell>())
+			foreach (Cell cell in block.GetComponentsInChildren<Cell>())
 			{
-				if (c.transform.position.y < transform.position.y)
+				if (cell.transform.position.y < transform.position.y)
 				{
 					Gameplay.Instance.TutorialTrigger();
 					return;
